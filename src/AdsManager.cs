@@ -100,7 +100,10 @@ public class AdsManager : MonoBehaviour, IBannerAdListener, IInterstitialAdListe
 	void OnNewsLoadComplete()
 	{
 		mHasPurchases = true;
+		mIsBannerShown = false;
 		Appodeal.hide(Appodeal.BANNER);
+		if (OnBannerHide != null)
+			OnBannerHide();
 	}
 
 	public void onBannerLoaded(bool precache)
@@ -152,6 +155,8 @@ public class AdsManager : MonoBehaviour, IBannerAdListener, IInterstitialAdListe
 		PlayerPrefs.SetInt(prefsKey, 1);
 		mIsBannerShown = false;
 		Appodeal.hide(Appodeal.BANNER);
+		if (OnBannerHide != null)
+			OnBannerHide();
 	}
 		
 	void FixedUpdate()

@@ -120,6 +120,8 @@ public class Demo : MonoBehaviour
         // The template is only a source for clones; clones are activated in
         // CreateAccuracyIndicator.
         accuracyIndicatorSource.SetActive(false);
+
+        StartCoroutine(CreateAccuracyIndicators());
     }
 
     private void OnDestroy()

@@ -83,13 +83,13 @@ public class FirebaseManager
 	{
 		if (info.isTraining)
 		{
-			Debug.Log("Fire: training_level_duration, level_id = " + info.num);
-			FirebaseAnalytics.LogEvent("training_clear_pressed", "level_id", info.num);
+			Debug.Log("Fire: training_level_duration, level_id = " + info.num + ", seconds = " + seconds);
+			FirebaseAnalytics.LogEvent("training_level_duration", new Parameter("level_id", info.num), new Parameter("seconds", seconds));
 		}
 		else
 		{
-			Debug.Log("Fire: clear_pressed, level_id = " + info.id);
-			FirebaseAnalytics.LogEvent("clear_pressed", "level_id", info.id);
+			Debug.Log("Fire: level_duration, level_id = " + info.id + ", seconds = " + seconds);
+			FirebaseAnalytics.LogEvent("level_duration", new Parameter("level_id", info.id), new Parameter("seconds", seconds));
 		}
 	}
 }

@@ -103,11 +103,15 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
         initInProgress = false;
         mStoreController = controller;
         mStoreExtensionProvider = extensions;
+        if (OnInit != null)
+            OnInit();
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)
     {
         initInProgress = false;
+        if (OnInitFail != null)
+            OnInitFail();
     }
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)

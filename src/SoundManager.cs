@@ -171,8 +171,29 @@ public class SoundManager:MonoBehaviour
 			_PlayMusic();
 	}
 	
+	/// <summary>
+	/// Loads the clip on first play; later plays resume the paused source and fade it back in.
+	/// </summary>
 	private void _PlayMusic()
 	{
+		if (musicClip == null)
+		{
+			StartCoroutine("_LoadMusic");
+			return;
+		}
+
+		if (volumeTween != null)
+			HOTween.Kill(volumeTween);
+
+		musicAudioSource.Play();
+
+		TweenParms parms = new TweenParms();
+		parms.Prop("volume", 1f);
+		parms.Ease(EaseType.Linear);
+		parms.UpdateType(UpdateType.TimeScaleIndependentUpdate);
+		parms.OnComplete(PlayTweenComplete);
+
+		volumeTween = HOTween.To(musicAudioSource, 0.3f, parms);
 	}
 	
 	/// <summary>
