@@ -1,0 +1,8 @@
+// Stand-in namespaces of outside libraries that the scripts name in a `using` but take nothing from.
+namespace Ellipse.Core
+{
+}
+
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+}
