@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,6 +22,8 @@ public class GameFixture
 		booted = true;
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+		// No news file there: the news request fails without reaching the network.
+		Environment.SetEnvironmentVariable("WWW_FILE_ROOT", DataPath);
 		Console.SetOut(TextWriter.Synchronized(printed));
 		Host.Boot();
 		Host.Wait(2);
@@ -38,6 +41,35 @@ public class GameFixture
 	{
 		Assert.True(Host.Click(path), "no active interactable button at " + path);
 		Host.Wait(wait);
+	}
+
+	/// <summary>Closes every window at once and opens the screen, letting its fade and Start run.</summary>
+	public void Show(SceneType scene)
+	{
+		WindowsManager.HideAllWindows(true);
+		App.ShowScene(scene);
+		Host.Wait(2);
+	}
+
+	/// <summary>Runs the start program (the example host) on its own data folder with the commands
+	/// as standard input and environment variables given as NAME=VALUE; returns what it printed.</summary>
+	public static string RunExample(string dataPath, string commands, params string[] environment)
+	{
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"));
+		info.RedirectStandardInput = true;
+		info.RedirectStandardOutput = true;
+		info.RedirectStandardError = true;
+		info.Environment["PERSISTENT_DATA_PATH"] = dataPath;
+		foreach (string variable in environment)
+			info.Environment[variable.Split('=')[0]] = variable.Substring(variable.IndexOf('=') + 1);
+		using (Process process = Process.Start(info))
+		{
+			process.StandardInput.Write(commands);
+			process.StandardInput.Close();
+			string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
 	}
 
 	/// <summary>Everything printed since the last call.</summary>
