@@ -93,12 +93,6 @@ namespace UnityEngine
 			paused = false;
 		}
 
-		public void UnPause()
-		{
-			if (paused)
-				Play();
-		}
-
 		public void Pause()
 		{
 			if (!isPlaying)

@@ -365,7 +365,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return 1f / 60f; } }
 		public static float unscaledTime { get { return (float)now; } }
 		public static float unscaledDeltaTime { get { return 1f / 60f; } }
-		public static int frameCount { get { return frames; } }
 	}
 
 	public class YieldInstruction { }
