@@ -142,7 +142,7 @@ public class Store : MonoBehaviour
 	private void OnPurchase(Product product)
 	{
 		MessageWindow window = (MessageWindow)WindowsManager.ShowWindow(WindowType.MessageWindow);
-		window.message.text = Strings.Get("PurchaseMessage");
+		window.message.text = string.Format(Strings.Get("PurchaseMessage"), PurchaseManager.GetReward(product.definition.storeSpecificId).hints);
 		window.OnButtonClick += OnMessageWindowButtonClick;
 	}
 
