@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The game booted once per run through the host, as the example starts it (App keeps static
-/// state), on a fresh temporary persistentDataPath. Printed lines are collected for Output().
+/// state), on a fresh temporary persistentDataPath. Printed lines and errors are collected for Output().
 /// </summary>
 public class GameFixture
 {
@@ -25,6 +25,8 @@ public class GameFixture
 		// No news file there: the news request fails without reaching the network.
 		Environment.SetEnvironmentVariable("WWW_FILE_ROOT", DataPath);
 		Console.SetOut(TextWriter.Synchronized(printed));
+		// Exceptions caught by the engine stand-in are logged to standard error.
+		Console.SetError(Console.Out);
 		Host.Boot();
 		Host.Wait(2);
 	}
