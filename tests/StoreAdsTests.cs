@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Game")]
 public class StoreAdsTests
 {
-	const string Pack5 = "com.evlerio.games.symmetry.drawing.puzzles.iap.5hints";
+	static readonly string Pack5 = PurchaseManager.consumableRewards[0].id;
 	readonly GameFixture game;
 
 	public StoreAdsTests(GameFixture game)
