@@ -157,13 +157,20 @@ namespace UnityEngine
 	}
 
 	/// <summary>A GET on a background task. With WWW_FILE_ROOT set, http(s)://host/path reads the file
-	/// WWW_FILE_ROOT/host/path instead (a missing file is an error).</summary>
+	/// WWW_FILE_ROOT/host/path instead, at once, so runs do not hang on the reader's timing (a missing
+	/// file is an error).</summary>
 	public class WWW : CustomYieldInstruction
 	{
 		volatile bool done;
 		string result, failure;
 
-		public WWW(string url) { Task.Run(() => Fetch(url)); }
+		public WWW(string url)
+		{
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WWW_FILE_ROOT")))
+				Task.Run(() => Fetch(url));
+			else
+				Fetch(url);
+		}
 
 		public bool isDone { get { return done; } }
 		public string text { get { return result ?? ""; } }
