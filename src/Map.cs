@@ -14,6 +14,8 @@ public class Map : MonoBehaviour
 	// Distance between neighbouring items, in canvas units, across and down.
 	private const float ITEM_STEP = 140f;
 
+	private List<MapItem> items = new List<MapItem>();
+
 	void Start()
 	{
 		GameObject backButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
@@ -47,6 +49,7 @@ public class Map : MonoBehaviour
 			MapItem mapItem = levelItem.GetComponent<MapItem>();
 			mapItem.id = levels[i].id;
 			mapItem.OnSelect += OnItemSelect;
+			items.Add(mapItem);
 		}
 
 		OnColorSchemeChange();
@@ -67,6 +70,14 @@ public class Map : MonoBehaviour
 		mapCamera.backgroundColor = Settings.backColor;
 		pageTitle.color = Settings.textColor;
 		title.color = Settings.textColor;
+
+		// The colours MapItem.Start gives its items.
+		foreach (MapItem mapItem in items)
+		{
+			Color color = Settings.GetColor(Info.GetLevelById(mapItem.id).color);
+			mapItem.GetComponent<Image>().color = color;
+			mapItem.completeTitle.color = color;
+		}
 	}
 
 	private void OnLanguageChange()

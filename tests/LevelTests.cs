@@ -127,6 +127,16 @@ public class LevelTests
 		Assert.Null(game.Find("Items/Item1/StarIcon"));
 		Assert.Equal("2", game.Text("Items/Item1/Title"));
 
+		// Items recolour at once with the scheme, as MapItem.Start colours them.
+		foreach (ColorScheme scheme in new[] { ColorScheme.Dark, ColorScheme.Light })
+		{
+			Settings.colorScheme = scheme;
+			Color color = Settings.GetColor(Info.GetLevelById(491).color);
+			Assert.Equal(color, game.Find("Items/Item").GetComponent<Image>().color);
+			Assert.Equal(color, game.Find("Items/Item/CompleteTitle").GetComponent<Text>().color);
+			Assert.Equal(Settings.GetColor(Info.GetLevelById(539).color), game.Find("Items/Item48").GetComponent<Image>().color);
+		}
+
 		game.Click("Items/Item");
 		Assert.True(Opened(WindowType.LevelWindow));
 		Assert.Contains("12.3", game.Text("LevelWindow/Back/TimeValue"));
