@@ -379,7 +379,7 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the win window with, above it, a new achievement, the review prompt and the
+    /// Shows the win window with, above it, the new achievements, the review prompt and the
     /// difficulty offer when each is due; the last shown is on top.
     /// </summary>
     public void OnMaskClick()
@@ -392,12 +392,7 @@ public class Level : MonoBehaviour
         WindowsManager.ShowWindow(WindowType.WinWindow, false);
 
         newAchievements.AddRange(profile.CheckAchievements());
-        if (newAchievements.Count > 0)
-        {
-            AchievWindow achievWindow = (AchievWindow)WindowsManager.ShowWindow(WindowType.AchievWindow, false);
-            achievWindow.achievement = newAchievements[0];
-            newAchievements.Clear();
-        }
+        ShowNextAchievement();
 
         if (!profile.reviewNeverShowAgain)
         {
@@ -415,6 +410,20 @@ public class Level : MonoBehaviour
             w.messageKey = "IncreaseDifficulty";
 
             profile.difficultyIncreaseShown = true;
+        }
+    }
+
+    /// <summary>
+    /// Shows the first waiting achievement; the next follows when its window has closed.
+    /// </summary>
+    private void ShowNextAchievement(Window closed = null)
+    {
+        if (newAchievements.Count > 0)
+        {
+            AchievWindow achievWindow = (AchievWindow)WindowsManager.ShowWindow(WindowType.AchievWindow, false);
+            achievWindow.achievement = newAchievements[0];
+            newAchievements.RemoveAt(0);
+            achievWindow.OnHideComplete += ShowNextAchievement;
         }
     }
 

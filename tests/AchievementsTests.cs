@@ -75,6 +75,14 @@ public class AchievementsTests
 		game.Click("Mask");
 		Assert.True(WindowsManager.IsWindowOpened(WindowType.AchievWindow));
 		Assert.Equal("Full tile", game.Text("AchievWindow/Back/AchievTitle"));
+		// The others of the level follow, each when the one before has closed.
+		game.Click("AchievWindow/Back/CloseButton");
+		Assert.Equal("One stroke", game.Text("AchievWindow/Back/AchievTitle"));
+		game.Click("AchievWindow/Back/CloseButton");
+		Assert.Equal("2 in one stroke", game.Text("AchievWindow/Back/AchievTitle"));
+		game.Click("AchievWindow/Back/CloseButton");
+		Assert.False(WindowsManager.IsWindowOpened(WindowType.AchievWindow));
+		Assert.True(WindowsManager.IsWindowOpened(WindowType.WinWindow));
 		Profile saved = new Profile();
 		saved.Load();
 		Assert.True(saved.GetAchievementById("td2").isComplete);
