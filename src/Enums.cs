@@ -53,7 +53,7 @@ public enum WindowButtonType {
 }
 
 /// <summary>
-/// Each name is a clip under Sound/.
+/// SoundManager maps each name to its clip under Sound/ (Tap plays sound_tap).
 /// </summary>
 public enum SoundFX {
 	Tap,

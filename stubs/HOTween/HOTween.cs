@@ -19,7 +19,7 @@ namespace Holoville.HOTween
 
 	public enum UpdateType { Update, TimeScaleIndependentUpdate }
 
-	public enum WarningLevel { None, Important, Verbose }
+	public enum WarningLevel { None, Verbose }
 
 	public class TweenParms
 	{

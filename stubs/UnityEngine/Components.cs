@@ -32,7 +32,6 @@ namespace UnityEngine
 
 	public sealed class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 
 		/// <summary>Against the box scaled by lossyScale (rotation is not applied).</summary>
@@ -40,7 +39,7 @@ namespace UnityEngine
 		{
 			hitInfo = default(RaycastHit);
 			Vector3 s = transform.lossyScale;
-			Vector3 c = transform.position + Vector3.Scale(center, s);
+			Vector3 c = transform.position;
 			Vector3 e = Vector3.Scale(size, s) * 0.5f;
 			float tmin = 0f, tmax = maxDistance;
 			for (int i = 0; i < 3; i++)
@@ -58,7 +57,7 @@ namespace UnityEngine
 				if (tmin > tmax)
 					return false;
 			}
-			hitInfo = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, collider = this };
+			hitInfo = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin };
 			return true;
 		}
 	}

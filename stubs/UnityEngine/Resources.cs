@@ -76,9 +76,9 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureWrapMode { Clamp }
 
 	public class Texture : Object
 	{
@@ -283,10 +283,8 @@ namespace UnityEngine
 				return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t == typeof(string))
 				return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-			if (t == typeof(bool))
-				return v.GetBoolean();
 			if (t.IsEnum)
-				return v.ValueKind == JsonValueKind.Number ? Enum.ToObject(t, v.GetInt32()) : Enum.Parse(t, v.GetString());
+				return Enum.Parse(t, v.GetString());
 			if (t.IsPrimitive)
 				return System.Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
 			if (t == typeof(Vector2) || t == typeof(Vector3))
@@ -295,38 +293,16 @@ namespace UnityEngine
 				Vector3 vec = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
 				return t == typeof(Vector2) ? (object)(Vector2)vec : vec;
 			}
-			if (t == typeof(Rect))
+			if (t == typeof(Color))
 			{
-				float[] f = Floats(v);
-				return new Rect(f[0], f[1], f[2], f[3]);
+				string hex = v.GetString().TrimStart('#');
+				Func<int, float> channel = i => i < hex.Length ? int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber) / 255f : 1f;
+				return new Color(channel(0), channel(2), channel(4), channel(6));
 			}
-			if (t == typeof(Color) || t == typeof(Color32))
+			if (t.IsArray)
 			{
-				Color color;
-				if (v.ValueKind == JsonValueKind.String)
-				{
-					string hex = v.GetString().TrimStart('#');
-					Func<int, float> channel = i => i < hex.Length ? int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber) / 255f : 1f;
-					color = new Color(channel(0), channel(2), channel(4), channel(6));
-				}
-				else
-				{
-					float[] f = Floats(v);
-					color = new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
-				}
-				return t == typeof(Color32) ? (object)(Color32)color : color;
-			}
-			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
-			{
-				Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+				Type et = t.GetElementType();
 				object[] items = v.EnumerateArray().Select(x => Convert(x, et, root, path)).ToArray();
-				if (!t.IsArray)
-				{
-					IList list = (IList)Activator.CreateInstance(t);
-					foreach (object item in items)
-						list.Add(item);
-					return list;
-				}
 				Array array = Array.CreateInstance(et, items.Length);
 				for (int i = 0; i < items.Length; i++)
 					array.SetValue(items[i], i);
@@ -357,8 +333,6 @@ namespace UnityEngine
 				GameObject go = Find(root, v.GetString(), path);
 				return go == null ? null : go.GetComponent(t);
 			}
-			if (typeof(Object).IsAssignableFrom(t))
-				return Resources.Load(v.GetString(), t);
 			Debug.LogWarning("Prefab " + path + ": cannot read a " + t.Name);
 			return t.IsValueType ? Activator.CreateInstance(t) : null;
 		}

@@ -10,11 +10,8 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	/// <summary>Persistent listeners (target object + public method name, as a view wires them) are called by
-	/// reflection before the listeners added at run time.</summary>
+	/// reflection.</summary>
 	public abstract class UnityEventBase
 	{
 		readonly List<KeyValuePair<Object, string>> persistent = new List<KeyValuePair<Object, string>>();
@@ -48,29 +45,17 @@ namespace UnityEngine.Events
 
 	public class UnityEvent : UnityEventBase
 	{
-		readonly List<UnityAction> calls = new List<UnityAction>();
-
-		public void AddListener(UnityAction call) { calls.Add(call); }
-
 		public void Invoke()
 		{
 			InvokePersistent(new object[0]);
-			foreach (UnityAction call in calls.ToArray())
-				call();
 		}
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-
-		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(new object[] { arg0 });
-			foreach (UnityAction<T0> call in calls.ToArray())
-				call(arg0);
 		}
 	}
 }
