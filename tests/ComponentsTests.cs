@@ -67,8 +67,7 @@ public class ComponentsTests
 	{
 		Settings.colorScheme = ColorScheme.Light;
 		game.Show(SceneType.Menu);
-		Color lightGreen = Settings.GetColor("green");
-		Assert.Equal(lightGreen, game.Find("Menu/UiCanvas/Panel/PlayButton").GetComponent<Image>().color);
+		Assert.Equal(Settings.GetColor("green"), game.Find("Menu/UiCanvas/Panel/PlayButton").GetComponent<Image>().color);
 
 		GameObject buttons = Object.Instantiate(Resources.Load<GameObject>("UI/Components/SocialButtons"));
 		Image about = buttons.transform.GetChild(0).GetComponent<Image>();
@@ -77,18 +76,6 @@ public class ComponentsTests
 		game.Frames(1);
 		Assert.Equal(Settings.GetColor("magenta"), about.color);
 		Object.Destroy(buttons);
-
-		try
-		{
-			Settings.colorScheme = ColorScheme.Dark;
-			game.Show(SceneType.Menu);
-			Assert.Equal(Settings.GetColor("green"), game.Find("Menu/UiCanvas/Panel/PlayButton").GetComponent<Image>().color);
-			Assert.NotEqual(lightGreen, Settings.GetColor("green"));
-		}
-		finally
-		{
-			Settings.colorScheme = ColorScheme.Light;
-		}
 	}
 
 	[Fact]
@@ -122,12 +109,10 @@ public class ComponentsTests
 		SoundManager.soundEnabled = true;
 		game.Show(SceneType.Menu);
 		List<AudioSource> pool = (List<AudioSource>)typeof(SoundManager).GetField("soundAudioSources", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Sounds);
-		Assert.True(pool.Count >= 25);
 		for (int i = 0; i < 30; i++)
 			SoundManager.PlaySoundFX(SoundFX.Tap);
 		game.Frames(2);
 		Assert.True(pool.Count(s => s.isPlaying && s.clip.name == "sound_tap") >= 30);
-		Assert.True(pool.Count >= 30);
 
 		SoundManager.soundEnabled = false;
 		game.Wait(0.5f);

@@ -128,31 +128,6 @@ public class DemoTests
 	}
 
 	[Fact]
-	public void WindowPartsSlideFromTheirEdgeToTheirPlaces()
-	{
-		StartDemo();
-		game.Click("PageHelpButton", 0);
-		Window window = game.Find("MessageWindow").GetComponent<Window>();
-		Assert.Equal(Strings.Get("DemoMessage"), game.Text("MessageWindow/Back/Message"));
-		Assert.Equal(WindowPartsDirection.Top, window.showFrom);
-		Vector3[] start = window.parts.Select(p => p.localPosition).ToArray();
-		game.Wait(0.15f);
-		Vector3[] middle = window.parts.Select(p => p.localPosition).ToArray();
-		game.Wait(0.25f);
-		for (int i = 0; i < start.Length; i++)
-		{
-			Vector3 end = window.parts[i].localPosition;
-			Assert.Equal(end + new Vector3(0, 1920, 0), start[i]);
-			// EaseOutCubic half-way through 0.3 s (part i starts 0.02 s * i later) has gone 0.875 of the way.
-			float done = (start[i].y - middle[i].y) / 1920f;
-			Assert.InRange(done, 0.75f, 0.95f);
-			Assert.Equal(end.x, middle[i].x);
-		}
-		game.Click("MessageWindow/OkButton");
-		Assert.True(WindowsManager.completelyHidden);
-	}
-
-	[Fact]
 	public void ClearWipesUnlockedTilesAndFiveClearsOffEasyOfferDifficultyOnce()
 	{
 		StartDemo(Difficulty.Normal);
@@ -291,6 +266,16 @@ public class DemoTests
 		game.Draw(sloppy);
 		game.Wait(0.5f);
 		Assert.True(hidden.locked);
+
+		// Training level 492 has the same tiles and keeps its own, looser accuracy whatever the difficulty.
+		Settings.difficulty = Difficulty.Hard;
+		ProfilesManager.currentProfile.currentLevelId = 492;
+		game.Show(SceneType.Level);
+		WindowsManager.HideAllWindows(true);
+		game.Draw(sloppy);
+		game.Wait(0.5f);
+		Assert.True(Game.instance.tiles[2].locked);
+		Settings.difficulty = Difficulty.Easy;
 		game.Show(SceneType.Menu);
 	}
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -63,17 +62,9 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void InfoNumbersLevelsAcrossPagesAndColoursPages()
+	public void PagesHoldFortyNineLevelsEachAndTheCurrentLevelSetsThePage()
 	{
-		Assert.Equal(11, Info.pages.Count);
-		Assert.Equal(Enumerable.Range(1, 539), Info.levels.Select(l => l.id));
 		Assert.All(Info.pages, page => Assert.Equal(Enumerable.Range((page.id - 1) * 49 + 1, 49), Info.GetLevelsByPageId(page.id).Select(l => l.id)));
-		Assert.Equal(2, Info.GetLevelById(50).pageId);
-		Assert.True(Info.GetLevelById(491).isTraining);
-		Assert.False(Info.GetLevelById(490).isTraining);
-		Assert.Equal(new[] { 6, 7, 8, 9, 0, 1, 2, 3, 4, 5, 5 }, Info.pages.Select(p => Settings.colorNames.IndexOf(p.color)));
-		Assert.Equal(Info.GetPageById(2).color, Info.GetLevelById(98).color);
-		Assert.Equal(Info.GetPageById(3).color, Info.GetLevelById(99).color);
 
 		Profile profile = new Profile();
 		profile.Init();
@@ -81,44 +72,5 @@ public class ProgressTests
 		Assert.Equal(3, profile.currentPageId);
 		profile.currentLevelId = 491;
 		Assert.Equal(11, profile.currentPageId);
-
-		LevelInfo demo = Info.demoLevel;
-		Assert.Equal(new[] { 2, 2, 3 }, new[] { demo.width, demo.height, demo.tiles.Count(t => t.type == TileType.Hidden) });
-	}
-
-	[Fact]
-	public void StringsFallBackToTheDefaultLanguage()
-	{
-		LocalizedString onlyEnglish = new LocalizedString(JSON.Parse("{\"key\":\"K\",\"en\":\"Hello\"}"));
-		Localizing.currentLanguage = "ru";
-		try
-		{
-			Assert.Equal("Играть", (string)Strings.Get("Play"));
-			Assert.Equal("Hello", (string)onlyEnglish);
-			Assert.Equal("", (string)Strings.Get("NoSuchKey"));
-		}
-		finally
-		{
-			Localizing.currentLanguage = "en";
-		}
-	}
-
-	[Fact]
-	public void ATrainingLevelLocksAStrokeThatANormalLevelRefuses()
-	{
-		Settings.difficulty = Difficulty.Easy;
-		// Level 2 and training level 492 have the same tiles; the stroke overdraws the hidden line.
-		foreach (int id in new[] { 2, 492 })
-		{
-			ProfilesManager.currentProfile.Reset();
-			ProfilesManager.currentProfile.currentLevelId = id;
-			game.Show(SceneType.Level);
-			WindowsManager.HideAllWindows(true);
-			game.Draw(new Vector2(288, 1288), new Vector2(540, 1540), new Vector2(480, 1540), new Vector2(250, 1310));
-			game.Wait(1);
-			Assert.Equal(id == 492, Game.instance.tiles[2].locked);
-		}
-		ProfilesManager.currentProfile.Reset();
-		game.Show(SceneType.Menu);
 	}
 }

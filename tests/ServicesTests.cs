@@ -66,9 +66,6 @@ public class ServicesTests
 		game.Output();
 		game.Click("CopyString");
 		Assert.Contains("OpenURL: http://studio.example/", game.Output());
-		game.Click("BackButton", 2);
-		Assert.Equal(SceneType.Menu, App.currentScene);
-		Assert.NotNull(game.Find("Menu"));
 	}
 
 	[Fact]

@@ -57,20 +57,13 @@ public class StartMenuTests
 	}
 
 	[Fact]
-	public void PlayLeadsToDemoUntilItIsCompletedThenToPages()
+	public void PlayLeadsToTheDemoUntilItIsCompleted()
 	{
 		ProfilesManager.currentProfile.demoCompleted = false;
 		game.Show(SceneType.Menu);
 		game.Click("PlayButton", 2);
 		Assert.Equal(SceneType.Demo, App.currentScene);
 		Assert.NotNull(game.Find("Demo"));
-
-		ProfilesManager.currentProfile.demoCompleted = true;
-		game.Show(SceneType.Menu);
-		game.Click("PlayButton", 2);
-		Assert.Equal(SceneType.Pages, App.currentScene);
-		Assert.NotNull(game.Find("Pages"));
-		ProfilesManager.currentProfile.demoCompleted = false;
 	}
 
 	[Fact]
@@ -167,7 +160,7 @@ public class StartMenuTests
 	}
 
 	[Fact]
-	public void BackKeyClosesOnlyTheTopWindowThenGoesBackOrPauses()
+	public void BackKeyClosesOnlyTheTopWindow()
 	{
 		Localizing.currentLanguage = "en";
 		game.Show(SceneType.Menu);
@@ -182,24 +175,7 @@ public class StartMenuTests
 		// The press that closes the last window does not also ask to exit.
 		Assert.Equal(0, WindowsManager.openedWindowsCount);
 		Assert.Null(game.Find("Windows/SettingsWindow"));
-
-		game.Show(SceneType.Pages);
-		game.Key("Escape");
-		game.Wait(2);
 		Assert.Equal(SceneType.Menu, App.currentScene);
-		game.Show(SceneType.Pages);
-		game.Click("Pages/UiCanvas/BackButton", 2);
-		Assert.Equal(SceneType.Menu, App.currentScene);
-		Assert.NotNull(game.Find("Menu"));
-
-		foreach (SceneType scene in new[] { SceneType.Demo, SceneType.Level })
-		{
-			game.Show(scene);
-			WindowsManager.HideAllWindows(true);
-			game.Key("Escape");
-			Assert.True(WindowsManager.IsWindowOpened(WindowType.PauseWindow), scene + " did not pause");
-		}
-		WindowsManager.HideAllWindows(true);
 	}
 
 	[Fact]

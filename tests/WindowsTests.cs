@@ -31,14 +31,22 @@ public class WindowsTests
 		foreach (WindowType type in Enum.GetValues(typeof(WindowType)))
 		{
 			Window window = WindowsManager.ShowWindow(type);
-			game.Frames(2);
-			Vector3[] moving = window.parts.Select(p => p.localPosition).ToArray();
+			Vector3[] start = window.parts.Select(p => p.localPosition).ToArray();
+			game.Wait(0.15f);
+			Vector3[] middle = window.parts.Select(p => p.localPosition).ToArray();
 			game.Key("Escape");
 			Assert.True(WindowsManager.IsWindowOpened(type), type + " closed before its show completed");
 			game.Wait(1);
 			Vector3[] end = (Vector3[])ends.GetValue(window);
 			Assert.Equal(end, window.parts.Select(p => p.localPosition).ToArray());
-			Assert.NotEqual(end, moving);
+			for (int i = 0; i < start.Length; i++)
+			{
+				// Each part comes from off the screen's edge, EaseOutCubic over 0.3 s, starting 0.02 s after the one before it.
+				Assert.Contains(Mathf.RoundToInt((start[i] - end[i]).magnitude), new[] { 1080, 1920 });
+				float t = Mathf.Clamp01((0.15f - 0.02f * (window.showOrder == WindowPartsOrder.Normal ? i : start.Length - 1 - i)) / 0.3f);
+				float eased = 1f - (1f - t) * (1f - t) * (1f - t);
+				Assert.InRange((start[i] - middle[i]).magnitude / (start[i] - end[i]).magnitude, eased - 0.1f, eased + 0.1f);
+			}
 			game.Click(type + "/Background");
 			// The win window ignores its backdrop and the back key.
 			if (type == WindowType.WinWindow)
