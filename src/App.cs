@@ -82,8 +82,9 @@ public class App : MonoBehaviour
 	{
 		currentScene = scene;
 
-		// Subscribing on every call is balanced by the handler unsubscribing itself, so each
-		// fade-out triggers exactly one load.
+		// Removed before it is added, so a second call before the fade-out completes still leaves
+		// one handler, and each fade-out triggers exactly one load.
+		WindowsManager.OnFadeOutComplete -= instance.OnWindowsManagerFadeOutComplete;
 		WindowsManager.OnFadeOutComplete += instance.OnWindowsManagerFadeOutComplete;
 		WindowsManager.FadeOut();
 	}

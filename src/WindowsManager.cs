@@ -81,7 +81,11 @@ public class WindowsManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        instance = null;
+        // A duplicate destroying itself in Awake leaves the first manager in place.
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     private void Update()
@@ -228,8 +232,9 @@ public class WindowsManager : MonoBehaviour
         {
             window = _CreateWindow(type);
         }
-        // Showing a type that is already open adds it to the stack again, and Show then returns
-        // early because it is already shown.
+        // A type that is already open moves to the top of the stack instead of being added twice,
+        // and Show then returns early because it is already shown.
+        openedWindows.Remove(window);
         openedWindows.Add(window);
         window.transform.SetAsLastSibling();
         window.Show(immediate, deferred);
@@ -239,8 +244,14 @@ public class WindowsManager : MonoBehaviour
     private Window _ShowWindowSolo(WindowType type, bool immediate = false)
     {
         Window window = _ShowWindow(type, immediate);
-        // The stack is cleared without hiding the other windows, so they stay on screen but the
-        // back key no longer reaches them.
+        // Every other window is hidden before the stack is cleared, so only this one stays.
+        foreach (Window openedWindow in openedWindows)
+        {
+            if (openedWindow != window)
+            {
+                openedWindow.Hide(immediate);
+            }
+        }
         openedWindows.Clear();
         openedWindows.Add(window);
         return window;

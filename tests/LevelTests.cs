@@ -81,8 +81,12 @@ public class LevelTests
 		Assert.Equal("Training", game.Text("Map/UiCanvas/Panel/Title"));
 
 		game.Show(SceneType.Pages);
+		// A second tap during the fade-out still loads one Menu, once.
+		game.Output();
+		game.Click("BackButton", 0);
 		game.Click("BackButton", 2);
-		Assert.NotNull(game.Find("Menu"));
+		Assert.Single(Engine.Roots(), root => root.name == "Menu");
+		Assert.DoesNotContain("Exception", game.Output());
 		game.Show(SceneType.Pages);
 		game.Key("Escape");
 		game.Wait(2);

@@ -25,6 +25,30 @@ public class WindowsTests
 		Assert.DoesNotContain("Exception", game.Output());
 	}
 
+	[Fact]
+	public void ADuplicateManagerLeavesTheFirstAndTheStackHoldsEachShownWindowOnce()
+	{
+		game.Show(SceneType.Menu);
+		new GameObject("Duplicate").AddComponent<WindowsManager>();
+		Assert.Equal(0, WindowsManager.openedWindowsCount);
+
+		WindowsManager.ShowWindow(WindowType.ExitWindow);
+		WindowsManager.ShowWindow(WindowType.ExitWindow);
+		game.Wait(1);
+		game.Key("Escape");
+		game.Wait(1);
+		Assert.Equal(0, WindowsManager.openedWindowsCount);
+		Assert.Null(game.Find("Windows/ExitWindow"));
+
+		WindowsManager.ShowWindow(WindowType.SettingsWindow);
+		WindowsManager.ShowWindowSolo(WindowType.MessageWindow);
+		game.Wait(1);
+		Assert.Null(game.Find("Windows/SettingsWindow"));
+		game.Key("Escape");
+		game.Wait(1);
+		Assert.Equal(0, WindowsManager.openedWindowsCount);
+	}
+
 	void ShowAndClose()
 	{
 		FieldInfo ends = typeof(Window).GetField("endPositions", BindingFlags.NonPublic | BindingFlags.Instance);
