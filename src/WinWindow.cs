@@ -113,16 +113,15 @@ public class WinWindow : Window
         }
         else
         {
-            results.SetActive(false);
+            results.SetActive(true);
 
             float oldPlayTime = ProfilesManager.currentProfile.GetLevelTime(ProfilesManager.currentProfile.currentLevelInfo.id);
             int oldScore = ProfilesManager.currentProfile.GetLevelScore(ProfilesManager.currentProfile.currentLevelInfo.id);
             timeLabel.text = Strings.Get("TimeLabel");
-            // At 60 seconds or more the time reads as the minute format with a fixed value of 1
-            // instead of a second count.
+            // At 60 seconds or more the time reads in whole minutes instead of a second count.
             if (Level.instance.playTime >= 60f)
             {
-                timeValue.text = string.Format(Strings.Get("TimeMinValue"), 1);
+                timeValue.text = string.Format(Strings.Get("TimeMinValue"), (int)(Level.instance.playTime / 60f));
             }
             else
             {

@@ -183,6 +183,8 @@ public class LevelTests
 		game.Click("Mask");
 		Assert.True(Opened(WindowType.WinWindow));
 		Assert.Equal((string)Strings.Get("LevelComplete"), game.Text("WinWindow/Back/CompleteLabel"));
+		Assert.Equal(string.Format(Strings.Get("TimeSecValue"), Level.instance.playTime), game.Text("WinWindow/Back/Results/TimeValue"));
+		Assert.Equal(P.score.ToString(), game.Text("WinWindow/Back/Results/ScoreValue"));
 		game.Click("WinWindow/NextButton", 2);
 		Assert.Equal(SceneType.Level, App.currentScene);
 		Assert.Equal(493, P.currentLevelId);
@@ -214,6 +216,12 @@ public class LevelTests
 		Assert.False(Level.instance.game.complete);
 		Assert.False(Level.instance.game.hintShown);
 		Assert.False(Level.instance.game.tiles[2].locked);
+
+		// A replay of over two minutes reads in whole minutes.
+		game.Wait(125);
+		Win492();
+		game.Click("Mask");
+		Assert.Equal("> 2 min", game.Text("WinWindow/Back/Results/TimeValue"));
 
 		WindowsManager.HideAllWindows(true);
 		WindowsManager.ShowWindow(WindowType.WinWindow);
