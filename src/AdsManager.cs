@@ -141,7 +141,7 @@ public class AdsManager : MonoBehaviour, IBannerAdListener, IInterstitialAdListe
 	{
 		get
 		{
-			mBannerHeight = 50*Mathf.RoundToInt(Screen.dpi/160f);
+			mBannerHeight = Mathf.RoundToInt(50*Screen.dpi/160f);
 			return mBannerHeight;
 		}
 	}

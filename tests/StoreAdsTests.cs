@@ -89,6 +89,11 @@ public class StoreAdsTests
 		Assert.True(start.IndexOf("Ads: initialize INTERSTITIAL|BANNER") < start.IndexOf("Ads: show BANNER_BOTTOM"));
 		game.Show(SceneType.Menu);
 		int height = AdsManager.bannerHeight;
+		// The density is scaled before rounding: 1.5 gives 75.
+		Screen.dpi = 240;
+		int height240 = AdsManager.bannerHeight;
+		Screen.dpi = 480;
+		Assert.Equal(75, height240);
 		Assert.True(AdsManager.isBannerShown);
 		Assert.Equal(new Vector2(0, height), game.Find("Menu/UiCanvas/Panel").GetComponent<RectTransform>().offsetMin);
 

@@ -62,7 +62,8 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static float dpi { get { return 480f; } }
+		/// <summary>The stand-in's own setter lets a test try another density.</summary>
+		public static float dpi { get; set; } = 480f;
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
