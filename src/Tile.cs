@@ -41,8 +41,8 @@ public class Tile : MonoBehaviour {
 	#region Messages
 
 	/// <summary>
-	/// Pixel buffer and brush are filled in Start, after Game has set size and brush statics for
-	/// this level.
+	/// Size and brush statics are read once here, when Game has set them for this level; Start fills
+	/// the pixel buffer and brush with these same values.
 	/// </summary>
 	void Awake() {
 		drawing = new Drawing();
@@ -61,9 +61,9 @@ public class Tile : MonoBehaviour {
 	// Use this for initialization
 	void Start() {
 		// Draw
-		Texture2D brush = Resources.Load<Texture2D>("Game/brush_" + brushSize + "x" + brushSize);
+		Texture2D brush = Resources.Load<Texture2D>("Game/brush_" + drawing.brushSize + "x" + drawing.brushSize);
 		drawing.brushPixels = brush.GetPixels32();
-		drawing.pixels = new Color32[size * size];
+		drawing.pixels = new Color32[drawing.size * drawing.size];
 		for (int i = 0; i < drawing.pixels.Length; i++) {
 			drawing.pixels[i] = new Color32(0, 0, 0, 0);
 		}
