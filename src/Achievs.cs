@@ -65,7 +65,7 @@ public class Achievs:MonoBehaviour
 
 	private void DeferredSetScrollPosition()
 	{
-		scroll.horizontalNormalizedPosition = 0f;
+		scroll.verticalNormalizedPosition = 1f;
 	}
 	
 	private void OnDestroy()

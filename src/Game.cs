@@ -268,7 +268,7 @@ public class Game : MonoBehaviour {
 		}
 		gridEndColor = Settings.gridColor;
 		gridEndColor.a = gridAlpha;
-		if (!gridShown) {
+		if (!gridLinesShown) {
 			gridEndColor.a = 0;
 		}
 		gridFactor = 1;
@@ -288,7 +288,7 @@ public class Game : MonoBehaviour {
 			line.color = Settings.frameColor;
 		}
 		// Adjust tiles
-		LevelInfo levelInfo = ProfilesManager.currentProfile.currentLevelInfo;
+		LevelInfo levelInfo = App.currentScene == SceneType.Demo ? Info.demoLevel : ProfilesManager.currentProfile.currentLevelInfo;
 		Color tileColor = Settings.GetColor(levelInfo.color);
 		Color tileBackColor = Settings.GetBackColor(levelInfo.color);
 		Tile.shapeColor = tileColor;
@@ -308,10 +308,10 @@ public class Game : MonoBehaviour {
 		// A pending win from the last stroke must not fire after a reset.
 		CancelInvoke("DeferredFireWin");
 		HideHint();
-		HideGrid();
+		HideGridLines(0);
 		complete = false;
 		ShowLines();
-		// HideGrid cleared gridShown, so this branch never runs after it.
+		// The player's grid choice is kept, so its lines come back after the reset.
 		if (gridShown) {
 			ShowGridLines();
 		}

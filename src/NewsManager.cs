@@ -39,7 +39,7 @@ public class NewsManager : MonoBehaviour
 
     private void _Init()
     {
-        if (loadStarted)
+        if (loadStarted || isLoaded)
             return;
 
         loadStarted = true;

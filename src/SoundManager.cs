@@ -101,10 +101,12 @@ public class SoundManager:MonoBehaviour
 			DontDestroyOnLoad(gameObject);
 		}
 		else
+		{
 			DestroyImmediate(gameObject);
+			return;
+		}
 			
-		// Reads continue on a duplicate being destroyed too; only "On" counts as enabled, any
-		// other stored text means off.
+		// Only "On" counts as enabled, any other stored text means off.
 		string name;
 		
 		name = MUSIC_VAR_NAME;

@@ -41,8 +41,12 @@ public class UIPalette {
     /// </summary>
     public static void SetColorScheme(int index) {
 
-        // colorSchemes is built in Init, so calling this before the first GetColor dereferences a
-        // null array.
+        if (!inited) {
+
+            Init();
+
+        }
+
         int ci = new List<ColorScheme>(colorSchemes).IndexOf(mColorScheme);
 
         if (ci != index && index >= 0 && index < colorSchemes.Length) {

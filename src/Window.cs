@@ -349,10 +349,9 @@ public class Window : MonoBehaviour
         parms.Ease(EaseType.EaseInCubic);
         parms.Delay(delay);
         parms.UpdateType(UpdateType.TimeScaleIndependentUpdate);
-        // Completion, and therefore destruction, is tied to the last part; in Normal order that
-        // part starts last, while in Reverse order the others may still be moving when the object
-        // is destroyed.
-        if (i == parts.Length - 1)
+        // Completion, and therefore destruction, is tied to the part that starts last: the last
+        // one in Normal order, the first in Reverse order.
+        if (i == (hideOrder == WindowPartsOrder.Normal ? parts.Length - 1 : 0))
         {
             parms.OnComplete(HideWindowComplete);
         }
