@@ -24,16 +24,16 @@ public class About:MonoBehaviour
 
 	private void Start()
 	{
-		GameObject backButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
+		GameObject backButton = Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
 		backButton.name = "BackButton";
 		backButton.transform.SetParent(uiCanvas.transform, false);
 		backButton.GetComponent<BackButton>().sceneType = SceneType.Menu;
 
-		GameObject settingsButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
+		GameObject settingsButton = Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
 		settingsButton.name = "SettingsButton";
 		settingsButton.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject statisticLine = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
+		GameObject statisticLine = Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
 		statisticLine.name = "StatisticLine";
 		statisticLine.transform.SetParent(uiCanvas.transform, false);
 		
@@ -49,7 +49,7 @@ public class About:MonoBehaviour
 			{
 				case "role":
 				{
-					GameObject role = (GameObject)Instantiate(roleString);
+					GameObject role = Instantiate(roleString);
 					role.name = "RoleString" + i;
 					// Both row kinds go under the role template's parent, so role and name rows
 					// interleave in array order.
@@ -62,7 +62,7 @@ public class About:MonoBehaviour
 				
 				case "name":
 				{
-					GameObject name = (GameObject)Instantiate(nameString);
+					GameObject name = Instantiate(nameString);
 					name.name = "NameString" + i;
 					name.transform.SetParent(roleString.transform.parent, false);
 					

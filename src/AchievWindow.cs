@@ -67,15 +67,15 @@ public class AchievWindow : Window {
     /// </summary>
     private void OnLanguageChange() {
 
-        titleLabel.text = (string)Strings.Get("AchievReceived");
+        titleLabel.text = Strings.Get("AchievReceived");
 
         var icon = Resources.Load<Sprite>("UI/Achievs/" + achievement.info.image);
 
         achievIcon.sprite = icon;
         // The icon tint comes from the colour key of the achievement.
         achievIcon.color = Settings.GetColor(achievement.info.color);
-        achievTitle.text = (string)achievement.info.title;
-        achievDescription.text = (string)achievement.info.description;
+        achievTitle.text = achievement.info.title;
+        achievDescription.text = achievement.info.description;
 
     }
 

@@ -15,16 +15,16 @@ public class Achievs:MonoBehaviour
 	
 	private void Start()
 	{
-		GameObject backButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
+		GameObject backButton = Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
 		backButton.name = "BackButton";
 		backButton.transform.SetParent(uiCanvas.transform, false);
 		backButton.GetComponent<BackButton>().sceneType = SceneType.Menu;
 
-		GameObject settingsButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
+		GameObject settingsButton = Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
 		settingsButton.name = "SettingsButton";
 		settingsButton.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject statisticLine = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
+		GameObject statisticLine = Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
 		statisticLine.name = "StatisticLine";
 		statisticLine.transform.SetParent(uiCanvas.transform, false);
 
@@ -42,7 +42,7 @@ public class Achievs:MonoBehaviour
 		
 		for (int i = 1; i < ProfilesManager.currentProfile.achievements.Count; i++)
 		{
-			GameObject achievItem = (GameObject)Instantiate(item);
+			GameObject achievItem = Instantiate(item);
 			achievItem.name = "Item" + i;
 			achievItem.transform.SetParent(item.transform.parent, false);
 			// Items are stacked downward at 340-unit steps matching the content height.

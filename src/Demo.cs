@@ -112,7 +112,7 @@ public class Demo : MonoBehaviour
 
         WindowsManager.ShowBackground(true);
         MessageWindow window = (MessageWindow)WindowsManager.ShowWindow(WindowType.MessageWindow, false);
-        window.message.text = (string)Strings.Get("DemoMessage");
+        window.message.text = Strings.Get("DemoMessage");
         window.OnButtonClick += OnMessageWindowButtonClick;
 
         UpdateClearButtons();
@@ -211,10 +211,10 @@ public class Demo : MonoBehaviour
 
     private void OnLanguageChange()
     {
-        clearLabel.text = (string)Strings.Get("Clear");
-        largeClearLabel.text = (string)Strings.Get("Clear");
-        levelTitle.text = (string)Strings.Get("DemoTitle");
-        continueText.text = (string)Strings.Get("PressToContinue");
+        clearLabel.text = Strings.Get("Clear");
+        largeClearLabel.text = Strings.Get("Clear");
+        levelTitle.text = Strings.Get("DemoTitle");
+        continueText.text = Strings.Get("PressToContinue");
     }
 
     private void OnColorSchemeChange()

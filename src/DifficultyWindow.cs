@@ -30,7 +30,7 @@ public class DifficultyWindow : Window {
         set {
 
             mMessageKey = value;
-            message.text = (string)Strings.Get(mMessageKey);
+            message.text = Strings.Get(mMessageKey);
 
         }
 
@@ -58,9 +58,9 @@ public class DifficultyWindow : Window {
 
     private void OnLanguageChange() {
 
-        difficultyEasyLabel.text = (string)Strings.Get("DifficultyEasy");
-        difficultyNormalLabel.text = (string)Strings.Get("DifficultyNormal");
-        difficultyHardLabel.text = (string)Strings.Get("DifficultyHard");
+        difficultyEasyLabel.text = Strings.Get("DifficultyEasy");
+        difficultyNormalLabel.text = Strings.Get("DifficultyNormal");
+        difficultyHardLabel.text = Strings.Get("DifficultyHard");
 
     }
 

@@ -25,9 +25,9 @@ public class ExitWindow : Window {
 
     private void OnLanguageChange() {
 
-        message.text = (string)Strings.Get("ExitMessage");
-        noLabel.text = (string)Strings.Get("No");
-        yesLabel.text = (string)Strings.Get("Yes");
+        message.text = Strings.Get("ExitMessage");
+        noLabel.text = Strings.Get("No");
+        yesLabel.text = Strings.Get("Yes");
 
     }
 

@@ -121,7 +121,7 @@ public class Game : MonoBehaviour {
 		int y = -levelInfo.height * Tile.size / 2 + Tile.size / 2;
 		tiles = new List<Tile>();
 		for (int i = 0; i < levelInfo.tiles.Count; i++) {
-			GameObject tileObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/Tile"));
+			GameObject tileObject = Instantiate(Resources.Load<GameObject>("Game/Tile"));
 			tileObject.name = "Tile" + i;
 			tileObject.transform.SetParent(transform, false);
 			// Tiles are stored row by row, bottom row first; the list length must be width*height
@@ -150,7 +150,7 @@ public class Game : MonoBehaviour {
 			for (int j = 0; j < gridSubCountX; j++) {
 				// Three evenly spaced sub-lines per tile, at quarters of the tile height.
 				float gridPosY = (-levelInfo.height * Tile.size / 2 + i * Tile.size + Tile.size / (gridSubCountX + 1) * (j + 1)) / 100f;
-				GameObject gridLineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
+				GameObject gridLineObject = Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
 				gridLineObject.name = "GridLineH" + i;
 				gridLineObject.transform.SetParent(grid.transform, false);
 				gridLineObject.transform.localPosition = new Vector3(0, gridPosY, 0);
@@ -163,7 +163,7 @@ public class Game : MonoBehaviour {
 		for (int i = 0; i < levelInfo.width; i++) {
 			for (int j = 0; j < gridSubCountY; j++) {
 				float gridPosX = (-levelInfo.width * Tile.size / 2 + i * Tile.size + Tile.size / (gridSubCountY + 1) * (j + 1)) / 100f;
-				GameObject gridLineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
+				GameObject gridLineObject = Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
 				gridLineObject.name = "GridLineV" + i;
 				gridLineObject.transform.SetParent(grid.transform, false);
 				gridLineObject.transform.localEulerAngles = new Vector3(0, 0, 90);
@@ -180,7 +180,7 @@ public class Game : MonoBehaviour {
 		// Inner lines only: starts at 1 and stops before height, as the outer edges are drawn by
 		// side lines.
 		for (int i = 1; i < levelInfo.height; i++) {
-			GameObject lineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
+			GameObject lineObject = Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
 			lineObject.name = "FrameLineH" + i;
 			lineObject.transform.SetParent(frame.transform, false);
 			lineObject.transform.localPosition = new Vector3(0, (-levelInfo.height * Tile.size / 2 + i * Tile.size) / 100f, 0);
@@ -190,7 +190,7 @@ public class Game : MonoBehaviour {
 		}
 		scaleLineX = (float)(levelInfo.height * Tile.size - frameWidth) / (float)(fieldSize - frameWidth);
 		for (int i = 1; i < levelInfo.width; i++) {
-			GameObject lineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
+			GameObject lineObject = Instantiate(Resources.Load<GameObject>("Game/FrameLine"));
 			lineObject.name = "FrameLineV" + i;
 			lineObject.transform.SetParent(frame.transform, false);
 			lineObject.transform.localEulerAngles = new Vector3(0, 0, 90);
@@ -202,7 +202,7 @@ public class Game : MonoBehaviour {
 		// Side lines run three frame widths past the field so the corners overlap.
 		scaleLineX = (float)(levelInfo.width * Tile.size + frameWidth * 3) / (float)(fieldSize + frameWidth * 3);
 		for (int i = 0; i < 2; i++) {
-			GameObject lineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameSideLine"));
+			GameObject lineObject = Instantiate(Resources.Load<GameObject>("Game/FrameSideLine"));
 			lineObject.name = "FrameSideLineH" + i;
 			lineObject.transform.SetParent(frame.transform, false);
 			if (i == 0) {
@@ -216,7 +216,7 @@ public class Game : MonoBehaviour {
 		}
 		scaleLineX = (float)(levelInfo.height * Tile.size + frameWidth * 3) / (float)(fieldSize + frameWidth * 3);
 		for (int i = 0; i < 2; i++) {
-			GameObject lineObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/FrameSideLine"));
+			GameObject lineObject = Instantiate(Resources.Load<GameObject>("Game/FrameSideLine"));
 			lineObject.name = "FrameSideLineV" + i;
 			lineObject.transform.SetParent(frame.transform, false);
 			lineObject.transform.localEulerAngles = new Vector3(0, 0, 90);

@@ -26,7 +26,7 @@ public class LanguagesWindowButton : MonoBehaviour {
         icon.sprite = sprite;
         // The label shows each language's name in that language, read from the LanguageName string
         // by language code.
-        label.text = (string)Strings.Get("LanguageName").values[language];
+        label.text = Strings.Get("LanguageName").values[language];
 
     }
 

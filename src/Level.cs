@@ -209,10 +209,10 @@ public class Level : MonoBehaviour
     {
         LevelInfo levelInfo = ProfilesManager.currentProfile.currentLevelInfo;
 
-        clearLabel.text = (string)Strings.Get("Clear");
-        largeClearLabel.text = (string)Strings.Get("Clear");
-        levelTitle.text = string.Format((string)Strings.Get("LevelTitle" + (levelInfo.isTraining ? "_Training" : string.Empty)), levelInfo.isTraining ? levelInfo.num.ToString() : levelInfo.id.ToString());
-        continueText.text = (string)Strings.Get("PressToContinue");
+        clearLabel.text = Strings.Get("Clear");
+        largeClearLabel.text = Strings.Get("Clear");
+        levelTitle.text = string.Format(Strings.Get("LevelTitle" + (levelInfo.isTraining ? "_Training" : string.Empty)), levelInfo.isTraining ? levelInfo.num.ToString() : levelInfo.id.ToString());
+        continueText.text = Strings.Get("PressToContinue");
     }
 
     private void OnColorSchemeChange()

@@ -106,29 +106,29 @@ public class LevelWindow : Window {
 
     private void OnLanguageChange() {
 
-        titleLabel.text = string.Format((string)Strings.Get("LevelTitle" + (levelInfo.isTraining ? "_Training" : string.Empty)), levelInfo.isTraining ? levelInfo.num.ToString() : levelInfo.id.ToString());
+        titleLabel.text = string.Format(Strings.Get("LevelTitle" + (levelInfo.isTraining ? "_Training" : string.Empty)), levelInfo.isTraining ? levelInfo.num.ToString() : levelInfo.id.ToString());
 
         float levelTime = ProfilesManager.currentProfile.GetLevelTime(levelInfo.id);
         int levelScore = ProfilesManager.currentProfile.GetLevelScore(levelInfo.id);
 
-        timeLabel.text = (string)Strings.Get("TimeLabel");
+        timeLabel.text = Strings.Get("TimeLabel");
 
         // Any best time of 60 s or more is shown as one minute. Shorter times are passed to the
         // format in seconds.
         if (levelTime >= 60) {
 
-            timeValue.text = string.Format((string)Strings.Get("TimeMinValue"), 1);
+            timeValue.text = string.Format(Strings.Get("TimeMinValue"), 1);
 
         } else {
 
-            timeValue.text = string.Format((string)Strings.Get("TimeSecValue"), levelTime);
+            timeValue.text = string.Format(Strings.Get("TimeSecValue"), levelTime);
 
         }
 
-        scoreLabel.text = (string)Strings.Get("ScoreLabel");
-        scoreValue.text = string.Format((string)Strings.Get("ScoreValue"), levelScore); 
-        playLabel.text = (string)Strings.Get("Play");
-        cancelLabel.text = (string)Strings.Get("Cancel");
+        scoreLabel.text = Strings.Get("ScoreLabel");
+        scoreValue.text = string.Format(Strings.Get("ScoreValue"), levelScore); 
+        playLabel.text = Strings.Get("Play");
+        cancelLabel.text = Strings.Get("Cancel");
 
     }
 

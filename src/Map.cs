@@ -18,16 +18,16 @@ public class Map : MonoBehaviour
 
 	void Start()
 	{
-		GameObject backButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
+		GameObject backButton = Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
 		backButton.name = "BackButton";
 		backButton.transform.SetParent(uiCanvas.transform, false);
 		backButton.GetComponent<BackButton>().sceneType = SceneType.Pages;
 
-		GameObject settingsButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
+		GameObject settingsButton = Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
 		settingsButton.name = "SettingsButton";
 		settingsButton.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject statisticLine = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
+		GameObject statisticLine = Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
 		statisticLine.name = "StatisticLine";
 		statisticLine.transform.SetParent(uiCanvas.transform, false);
 
@@ -40,7 +40,7 @@ public class Map : MonoBehaviour
 			GameObject levelItem = item;
 			if (i > 0)
 			{
-				levelItem = (GameObject)Instantiate(item);
+				levelItem = Instantiate(item);
 				levelItem.name = "Item" + i;
 				levelItem.transform.SetParent(item.transform.parent, false);
 			}

@@ -24,15 +24,15 @@ public class Menu : MonoBehaviour
 
 	void Start()
 	{
-		GameObject settingsButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
+		GameObject settingsButton = Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
 		settingsButton.name = "SettingsButton";
 		settingsButton.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject statisticLine = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
+		GameObject statisticLine = Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
 		statisticLine.name = "StatisticLine";
 		statisticLine.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject socialButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SocialButtons"));
+		GameObject socialButton = Instantiate(Resources.Load<GameObject>("UI/Components/SocialButtons"));
 		socialButton.name = "SocialButtons";
 		socialButton.transform.SetParent(social.transform, false);
 		socialButton.transform.localPosition = Vector3.zero;

@@ -26,7 +26,7 @@ public class MessageWindow : Window {
 
     private void OnLanguageChange() {
 
-        okLabel.text = (string)Strings.Get("OK");
+        okLabel.text = Strings.Get("OK");
 
     }
 

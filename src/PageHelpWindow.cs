@@ -70,18 +70,18 @@ public class PageHelpWindow : Window {
 
         if (App.currentScene == SceneType.Demo) {
 
-            page.text = (string)Strings.Get("DemoTitle");
+            page.text = Strings.Get("DemoTitle");
 
         } else {
 
             // The page id goes into the title, whose wording depends on whether the page is for
             // training.
-            page.text = string.Format((string)Strings.Get("PageTitle" + (info.isTraining ? "_Training" : string.Empty)), info.id);
+            page.text = string.Format(Strings.Get("PageTitle" + (info.isTraining ? "_Training" : string.Empty)), info.id);
 
         }
 
-        title.text = (string)info.title;
-        description.text = (string)info.description;
+        title.text = info.title;
+        description.text = info.description;
 
         page.color = Settings.textColor;
         title.color = Settings.textColor;

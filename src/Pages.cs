@@ -18,16 +18,16 @@ public class Pages : MonoBehaviour
 
 	void Start()
 	{
-		GameObject backButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
+		GameObject backButton = Instantiate(Resources.Load<GameObject>("UI/Components/BackButton"));
 		backButton.name = "BackButton";
 		backButton.transform.SetParent(uiCanvas.transform, false);
 		backButton.GetComponent<BackButton>().sceneType = SceneType.Menu;
 
-		GameObject settingsButton = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
+		GameObject settingsButton = Instantiate(Resources.Load<GameObject>("UI/Components/SettingsButton"));
 		settingsButton.name = "SettingsButton";
 		settingsButton.transform.SetParent(uiCanvas.transform, false);
 
-		GameObject statisticLine = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
+		GameObject statisticLine = Instantiate(Resources.Load<GameObject>("UI/Components/StatisticLine"));
 		statisticLine.name = "StatisticLine";
 		statisticLine.transform.SetParent(uiCanvas.transform, false);
 
@@ -45,7 +45,7 @@ public class Pages : MonoBehaviour
 
 		for (int i = 1; i < pagesCount; i++)
 		{
-			GameObject newItem = (GameObject)Instantiate(item);
+			GameObject newItem = Instantiate(item);
 			newItem.name = "Item" + i;
 			newItem.transform.SetParent(item.transform.parent, false);
 

@@ -75,7 +75,7 @@ public class Tile : MonoBehaviour {
 		texture.Apply();
 		// Instantiate draw tile
 		if (info.type == TileType.Hidden) {
-			GameObject drawTileObject = (GameObject)Instantiate(Resources.Load<GameObject>("Game/DrawTile"));
+			GameObject drawTileObject = Instantiate(Resources.Load<GameObject>("Game/DrawTile"));
 			drawTileObject.name = "DrawTile";
 			drawTileObject.transform.SetParent(transform, false);
 			drawTile = drawTileObject.GetComponent<DrawTile>();
