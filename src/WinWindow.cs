@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Holoville.HOTween;
-using Ellipse.Core;
+using Holoville.HOTween.Core;
 
 /// <summary>
 /// Level-complete panel; in the demo scene it shows only titles, otherwise level results, with

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween;
-using Ellipse.Core;
+using Holoville.HOTween.Core;
 
 /// <summary>
 /// Base for pop-up panels whose parts slide in from one screen edge and out to another. Positions

@@ -1,8 +1,4 @@
 // Stand-in namespaces of outside libraries that the scripts name in a `using` but take nothing from.
-namespace Ellipse.Core
-{
-}
-
 namespace GooglePlayGames.BasicApi.SavedGame
 {
 }
