@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 public class AchievementInfo
 {
-	static Dictionary<string, int> nm;
-
 	public string id;
 	public AchievementKind kind;
 	public int param;

@@ -230,8 +230,8 @@ public class Demo : MonoBehaviour
 
         // Hint animations are scaled to the aspect ratio relative to 3:4, e.g. 0.5625 / 0.75 =
         // 0.75, then by 1.085 on narrow screens to match the large clear button layout.
-        float sbsScale = (float)Screen.width / (float)Screen.height / 0.75f;
-        if ((float)Screen.width / (float)Screen.height < 0.73f) sbsScale = sbsScale * 1.085f;
+        float animationScale = (float)Screen.width / (float)Screen.height / 0.75f;
+        if ((float)Screen.width / (float)Screen.height < 0.73f) animationScale = animationScale * 1.085f;
         // Animations are rebuilt from scheme-specific prefabs each time the scheme changes; the
         // old ones are destroyed first so only one set exists.
         if (tile1Animation != null) Destroy(tile1Animation);
@@ -256,10 +256,10 @@ public class Demo : MonoBehaviour
         clearAnimation.transform.position = clearButton.transform.position + new Vector3(-1.25f, 1.5f, 0f);
         clearAnimation.SetActive(false);
 
-        tile1Animation.transform.localScale = Vector3.one * sbsScale;
-        tile2Animation.transform.localScale = Vector3.one * sbsScale;
-        tile4Animation.transform.localScale = Vector3.one * sbsScale;
-        clearAnimation.transform.localScale = Vector3.one * sbsScale;
+        tile1Animation.transform.localScale = Vector3.one * animationScale;
+        tile2Animation.transform.localScale = Vector3.one * animationScale;
+        tile4Animation.transform.localScale = Vector3.one * animationScale;
+        clearAnimation.transform.localScale = Vector3.one * animationScale;
 
         UpdateAnimations();
     }

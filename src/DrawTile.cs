@@ -192,7 +192,7 @@ public class DrawTile : MonoBehaviour
 	{
 		// Both pixel arrays are indexed together, so they must have the same length, Tile.size
 		// squared.
-		int same = 0, passerCount = 0, totalCount = 0;
+		int same = 0, drawnCount = 0, totalCount = 0;
 		for(int i = 0; i < sampleTile.drawing.pixels.Length; ++i)
 		{
 			if (sampleTile.drawing.pixels[i].a > 0 && pixels[i].a > 0)
@@ -201,7 +201,7 @@ public class DrawTile : MonoBehaviour
 			}
 			if (pixels[i].a > 0)
 			{
-				passerCount++;
+				drawnCount++;
 			}
 			if (sampleTile.drawing.pixels[i].a > 0)
 			{
@@ -210,22 +210,22 @@ public class DrawTile : MonoBehaviour
 		}
 
 		drawPercent = 0;
-		if (passerCount > 0 && totalCount > 0)
+		if (drawnCount > 0 && totalCount > 0)
 		{
 			// Coverage ratio, inverted on overdraw and squared: 150 px drawn against 100 in the
 			// sample gives 0.667, squared 0.444; with 90 overlapping, 0.6 * 0.444 = 0.267.
-			float k = (float)passerCount / (float)totalCount;
+			float k = (float)drawnCount / (float)totalCount;
 			if (k > 1f)
 			{
 				k = 1 / k; // на случай, когда зарисовали больше
 			}
 			k *= k;
-			float direct = (float)same / passerCount;
+			float direct = (float)same / drawnCount;
 			drawPercent = direct * k;
 		}
 
 		// True only when every pixel of the tile is painted.
-		isWholeDrawn = passerCount == sampleTile.drawing.pixels.Length;
+		isWholeDrawn = drawnCount == sampleTile.drawing.pixels.Length;
 
 		int samePath = 0;
 		foreach(Vector2 p in sampleTile.drawing.path)
@@ -250,7 +250,7 @@ public class DrawTile : MonoBehaviour
 		needClear = false;
 		// Accuracy is judged only once the player has painted at least as many pixels as the
 		// sample; before that needClear stays false.
-		if (passerCount >= totalCount)
+		if (drawnCount >= totalCount)
 		{
 			float drawAccuracy = 0f;
 			float pathAccuracy = 0f;

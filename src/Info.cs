@@ -33,7 +33,7 @@ public class Info
 		}
 			
 		// Level ids run on across every page starting at 1, matching GetLevelById's id-1 lookup.
-		int lc = 0;
+		int levelId = 0;
 		levels = new List<LevelInfo>();
 		for (int i = 0; i < pages.Count; i++)
 		{
@@ -44,8 +44,8 @@ public class Info
 			json = JSON.Parse(textAsset.ToString());
 			for (int k = 0; k < json["lvs"].Count; k++)
 			{
-				lc++;
-				LevelInfo info = new LevelInfo(json["lvs"][k], lc, i+1);
+				levelId++;
+				LevelInfo info = new LevelInfo(json["lvs"][k], levelId, i+1);
 				info.isTraining = pages[i].isTraining;
 				levels.Add(info);
 			}

@@ -48,20 +48,20 @@ public class LevelInfo
 	string GetHorizontalColor(string startColor, int x, int y)
 	{
 		// The palette wraps after 10 colours, so start index 8 with x=3 gives index 11 % 10 = 1.
-		int i1 = Settings.colorNames.IndexOf(startColor)+x;
-		return Settings.colorNames[i1 % 10];
+		int colorIndex = Settings.colorNames.IndexOf(startColor)+x;
+		return Settings.colorNames[colorIndex % 10];
 	}
 
 	string GetDiagonalColor(string startColor, int x, int y)
 	{
-		int i1 = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-x);
-		return Settings.colorNames[i1 % 10];
+		int colorIndex = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-x);
+		return Settings.colorNames[colorIndex % 10];
 	}
 
 	string GetBackDiagonalColor(string startColor, int x, int y)
 	{
 		// This mirrors x across levelColumns rather than across this level's width.
-		int i1 = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-(Settings.levelColumns-x-1));
-		return Settings.colorNames[i1 % 10];
+		int colorIndex = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-(Settings.levelColumns-x-1));
+		return Settings.colorNames[colorIndex % 10];
 	}
 }

@@ -39,12 +39,12 @@ public class LevelWindow : Window {
         levelInfo = ProfilesManager.currentProfile.currentLevelInfo;
 
         // The preview texture has 80 px per tile. A 5x4 level gives 400x320 pixels.
-        int s = 80;
-        int width = s * levelInfo.width;
-        int height = s * levelInfo.height;
+        int tileSize = 80;
+        int width = tileSize * levelInfo.width;
+        int height = tileSize * levelInfo.height;
 
-        int bs = 12;
-        int bd = 2;
+        int brushSize = 12;
+        int brushDistance = 2;
 
         // A new texture and sprite are created on every show.
         var texture = new Texture2D(width, height, TextureFormat.ARGB32, false);
@@ -55,13 +55,13 @@ public class LevelWindow : Window {
         previewRenderer.sprite = sprite;
 
         var drawing = new Drawing();
-        drawing.size = s;
+        drawing.size = tileSize;
         drawing.width = width;
         drawing.height = height;
-        drawing.brushSize = bs;
-        drawing.brushDistance = bd;
+        drawing.brushSize = brushSize;
+        drawing.brushDistance = brushDistance;
 
-        var brushTexture = Resources.Load<Texture2D>("Game/brush_" + bs + "x" + bs);
+        var brushTexture = Resources.Load<Texture2D>("Game/brush_" + brushSize + "x" + brushSize);
         drawing.brushPixels = brushTexture.GetPixels32();
 
         drawing.pixels = new Color32[width * height];
@@ -82,8 +82,8 @@ public class LevelWindow : Window {
                 // Tiles are stored row by row, so the tile at row i, column j sits at i*width+j.
                 int tileId = i * levelInfo.width + j;
 
-                drawing.dX = s * j;
-                drawing.dY = s * i;
+                drawing.dX = tileSize * j;
+                drawing.dY = tileSize * i;
 
                 foreach (ShapeInfo shape in levelInfo.tiles[tileId].shapes) {
 
@@ -183,15 +183,15 @@ public class LevelWindow : Window {
 
         previewAlphaFactor = 1;
 
-        var hto = new TweenParms();
+        var parms = new TweenParms();
         // HOTween drives this public field by name. Renaming it breaks the tween.
-        hto.Prop("previewAlphaFactor", 0f);
-        hto.Ease(EaseType.EaseOutCubic);
-        hto.UpdateType(UpdateType.TimeScaleIndependentUpdate);
-        hto.OnUpdate(HidePreviewUpdate);
-        hto.OnComplete(HidePreviewComplete);
+        parms.Prop("previewAlphaFactor", 0f);
+        parms.Ease(EaseType.EaseOutCubic);
+        parms.UpdateType(UpdateType.TimeScaleIndependentUpdate);
+        parms.OnUpdate(HidePreviewUpdate);
+        parms.OnComplete(HidePreviewComplete);
 
-        HOTween.To(this, 0.4f, hto);
+        HOTween.To(this, 0.4f, parms);
 
     }
 

@@ -47,9 +47,9 @@ public class UIPalette {
 
         }
 
-        int ci = new List<ColorScheme>(colorSchemes).IndexOf(mColorScheme);
+        int currentIndex = new List<ColorScheme>(colorSchemes).IndexOf(mColorScheme);
 
-        if (ci != index && index >= 0 && index < colorSchemes.Length) {
+        if (currentIndex != index && index >= 0 && index < colorSchemes.Length) {
 
             PlayerPrefs.SetInt("ColorScheme", index);
             mColorScheme = colorSchemes[index];
@@ -136,17 +136,17 @@ public class UIPalette {
 
         }
 
-        int cc = 0;
+        int savedIndex = 0;
 
         if (PlayerPrefs.HasKey("ColorScheme")) {
 
-            cc = PlayerPrefs.GetInt("ColorScheme");
+            savedIndex = PlayerPrefs.GetInt("ColorScheme");
 
         }
 
         // The saved index is used without a range check. A stored value outside colorSchemes would
         // throw here.
-        mColorScheme = colorSchemes[cc];
+        mColorScheme = colorSchemes[savedIndex];
 
         inited = true;
 
