@@ -74,8 +74,7 @@ public class Localizing {
 			if (!mCurrentLanguage.Equals(value) && availableLanguages.Contains(value)) {
 				mCurrentLanguage = value;
 
-				string prefix = LOCALIZING_VAR_NAME;
-				PlayerPrefs.SetString(prefix, mCurrentLanguage);
+				PlayerPrefs.SetString(LOCALIZING_VAR_NAME, mCurrentLanguage);
 
 				if (OnLanguageChange != null) {
 					OnLanguageChange();
@@ -107,9 +106,8 @@ public class Localizing {
 		Strings.Init();
 
 		string currentLang = string.Empty;
-		string prefix = LOCALIZING_VAR_NAME;
-		if (PlayerPrefs.HasKey(prefix)) {
-			currentLang = PlayerPrefs.GetString(prefix);
+		if (PlayerPrefs.HasKey(LOCALIZING_VAR_NAME)) {
+			currentLang = PlayerPrefs.GetString(LOCALIZING_VAR_NAME);
 		}
 		// A saved choice wins over the system language; unmapped system languages leave the
 		// current language unchanged.

@@ -364,9 +364,9 @@ public class Profile {
 	public void Load() {
 		Init();
 
-		string prefix = GetPrefix() + DATA_VAR_NAME;
-		if (PlayerPrefs.HasKey(prefix)) {
-			string str = PlayerPrefs.GetString(prefix);
+		string key = GetPrefix() + DATA_VAR_NAME;
+		if (PlayerPrefs.HasKey(key)) {
+			string str = PlayerPrefs.GetString(key);
 			JSONNode node = JSON.Parse(str);
 
 			// Stars and score are not saved; they are rebuilt from levels and times below.
@@ -480,8 +480,8 @@ public class Profile {
 		data += "\"rc\":" + mLevelsCountToReview;
 		data += "}";
 
-		string prefix = GetPrefix() + DATA_VAR_NAME;
-		PlayerPrefs.SetString(prefix, data);
+		string key = GetPrefix() + DATA_VAR_NAME;
+		PlayerPrefs.SetString(key, data);
 	}
 
 	public int GetPageStarsCount(int id) {

@@ -46,10 +46,9 @@ public class Settings
 
     public static void Init()
     {
-        string varName = DIFFICULTY_VAR_NAME;
-        if(PlayerPrefs.HasKey(varName))
+        if(PlayerPrefs.HasKey(DIFFICULTY_VAR_NAME))
         {
-            string val = PlayerPrefs.GetString(varName);
+            string val = PlayerPrefs.GetString(DIFFICULTY_VAR_NAME);
 
             if(val == Difficulty.Easy.ToString())
             {
@@ -63,10 +62,9 @@ public class Settings
             }
         }
 
-        varName = COLOR_SCHEME_VAR_NAME;
-        if (PlayerPrefs.HasKey(varName))
+        if (PlayerPrefs.HasKey(COLOR_SCHEME_VAR_NAME))
         {
-            string val = PlayerPrefs.GetString(varName);
+            string val = PlayerPrefs.GetString(COLOR_SCHEME_VAR_NAME);
 
             if (val == ColorScheme.Light.ToString())
             {

@@ -107,15 +107,11 @@ public class SoundManager:MonoBehaviour
 		}
 			
 		// Only "On" counts as enabled, any other stored text means off.
-		string name;
+		if (PlayerPrefs.HasKey(MUSIC_VAR_NAME))
+			mMusicEnabled = PlayerPrefs.GetString(MUSIC_VAR_NAME) == "On";
 		
-		name = MUSIC_VAR_NAME;
-		if (PlayerPrefs.HasKey(name))
-			mMusicEnabled = PlayerPrefs.GetString(name) == "On";
-		
-		name = SOUND_VAR_NAME;
-		if (PlayerPrefs.HasKey(name))
-			mSoundEnabled = PlayerPrefs.GetString(name) == "On";
+		if (PlayerPrefs.HasKey(SOUND_VAR_NAME))
+			mSoundEnabled = PlayerPrefs.GetString(SOUND_VAR_NAME) == "On";
 			
 		musicAudioSource = gameObject.AddComponent<AudioSource>();
 		musicAudioSource.playOnAwake = false;

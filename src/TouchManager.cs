@@ -167,7 +167,6 @@ public class TouchManager : MonoBehaviour
 	private Vector3 GetSecondTouch(Vector3 firstTouch)
 	{
 		Vector3 offset = firstTouch - touchesCenter;
-		Vector3 secondTouch = touchesCenter - offset;
-		return secondTouch;
+		return touchesCenter - offset;
 	}
 }
