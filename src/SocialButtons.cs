@@ -34,7 +34,7 @@ public class SocialButtons:MonoBehaviour
 	}
 
 	/// <summary>
-	/// Not used by the shown code.
+	/// Set by the windows that hold these buttons; not read here.
 	/// </summary>
 	[HideInInspector]
 	public AchievementInfo achievement;

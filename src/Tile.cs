@@ -14,7 +14,7 @@ public class Tile : MonoBehaviour {
 
 	#endregion
 
-	#region Publice
+	#region Public
 	public System.Action OnShow;
 
 	[HideInInspector] public TileInfo info;

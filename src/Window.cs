@@ -211,7 +211,7 @@ public class Window : MonoBehaviour
         if (deferred)
         {
             showWindowImmediate = immediate;
-            Invoke("DefferedShowWindow", 0.4f);
+            Invoke("DeferredShowWindow", 0.4f);
         }
         else
         {
@@ -230,11 +230,11 @@ public class Window : MonoBehaviour
 
         // A pending deferred show is cancelled so a window hidden during its delay does not
         // reappear.
-        CancelInvoke("DefferedShowWindow");
+        CancelInvoke("DeferredShowWindow");
         HideWindow(immediate);
     }
 
-    private void DefferedShowWindow()
+    private void DeferredShowWindow()
     {
         ShowWindow(showWindowImmediate);
     }
