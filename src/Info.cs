@@ -24,7 +24,7 @@ public class Info
 			PageInfo info = new PageInfo(json["pgs"][i], i+1);
 			// The palette is offset by six, so page 1 takes colour 6 and page 5 takes colour 0;
 			// training pages always take colour 5.
-			info.color = Settings.colorNames[(i + 6) % 10];
+			info.color = Settings.colorNames[(i + 6) % Settings.colorNames.Count];
 
 			if (info.isTraining)
 				info.color = Settings.colorNames[5];

@@ -49,19 +49,19 @@ public class LevelInfo
 	{
 		// The palette wraps after 10 colours, so start index 8 with x=3 gives index 11 % 10 = 1.
 		int colorIndex = Settings.colorNames.IndexOf(startColor)+x;
-		return Settings.colorNames[colorIndex % 10];
+		return Settings.colorNames[colorIndex % Settings.colorNames.Count];
 	}
 
 	string GetDiagonalColor(string startColor, int x, int y)
 	{
 		int colorIndex = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-x);
-		return Settings.colorNames[colorIndex % 10];
+		return Settings.colorNames[colorIndex % Settings.colorNames.Count];
 	}
 
 	string GetBackDiagonalColor(string startColor, int x, int y)
 	{
 		// This mirrors x across levelColumns rather than across this level's width.
 		int colorIndex = Settings.colorNames.IndexOf(startColor)+Mathf.Abs(y-(Settings.levelColumns-x-1));
-		return Settings.colorNames[colorIndex % 10];
+		return Settings.colorNames[colorIndex % Settings.colorNames.Count];
 	}
 }
